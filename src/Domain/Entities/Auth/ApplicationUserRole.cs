@@ -1,0 +1,8 @@
+using Microsoft.AspNetCore.Identity;
+
+namespace MembershipPortal.Domain.Entities.Auth;
+
+public class ApplicationUserRole : IdentityUserRole<string>
+{
+    public ApplicationRole Role { get; set; } = null!;
+}

@@ -1,0 +1,9 @@
+namespace MembershipPortal.Domain.Entities;
+
+public class Organization
+{
+    public int Id { get; set; }
+    public string Code { get; set; } = string.Empty;
+    public string Name { get; set; } = string.Empty;
+    public bool IsActive { get; set; }
+}

@@ -1,0 +1,9 @@
+namespace MembershipPortal.Shared.Enums;
+
+public enum RenewalStatus
+{
+    None,
+    SoonToExpire,
+    ForRenewal,
+    Renewed
+}
