@@ -23,7 +23,7 @@ public class MemberRepository : Repository<Member, Guid>, IMemberRepository
     }
 
     /// <summary>
-    /// Phase A: Builds a composable IQueryable with field-specific filters + squad scoping.
+    /// Builds a composable IQueryable with field-specific filters + squad scoping.
     /// Returns IQueryable so callers can page or project the result further.
     /// </summary>
     public IQueryable<Member> GetMembersAsync(QueryParameters parameters, Guid? squadId = null)
@@ -66,7 +66,7 @@ public class MemberRepository : Repository<Member, Guid>, IMemberRepository
                 m.MobileNo.ToLower().Contains(terms));
         }
 
-        // Phase A: Field-specific filters (from Filters dict)
+        // Field-specific filters (from Filters dict)
         foreach (var filter in parameters.Filters)
         {
             // The value is lowercased for the text matches. The date cases parse the raw
@@ -121,7 +121,7 @@ public class MemberRepository : Repository<Member, Guid>, IMemberRepository
             };
         }
 
-        // Phase A: Sort by the requested field; default is a composite sort by squad, organization, branch and member no.
+        // Sort by the requested field; default is a composite sort by squad, organization, branch and member no.
         query = parameters.SortBy?.ToLower() switch
         {
             "memberno" => parameters.SortDescending
@@ -163,7 +163,7 @@ public class MemberRepository : Repository<Member, Guid>, IMemberRepository
         // count, not the page size.
         var totalCount = await query.CountAsync();
         
-        // Phase A: Skip/Take pagination
+        // Skip/Take pagination
         var items = await query
             .Skip(parameters.Skip)
             .Take(parameters.PageSize)
