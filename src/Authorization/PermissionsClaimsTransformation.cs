@@ -19,12 +19,12 @@ public class PermissionsClaimsTransformation(IUserPermissionService userPermissi
         bool isAuthenticated = principal.Identity?.IsAuthenticated ?? false;
         if (isAuthenticated)
         {
-            IEnumerable<Claim> permissionClaim = await _userPermissionService
+            IEnumerable<Claim> permissionClaims = await _userPermissionService
                 .GetUserPermissionClaimsAsync(principal);
 
             // This identity has no authentication type, so it reports unauthenticated; the
             // principal's own identity still decides sign-in.
-            ClaimsIdentity identity = new ClaimsIdentity(permissionClaim);
+            ClaimsIdentity identity = new ClaimsIdentity(permissionClaims);
             principal.AddIdentity(identity);
         }
 

@@ -58,12 +58,12 @@ public class MemberRepository : Repository<Member, Guid>, IMemberRepository
         {
             // Both the term and the columns are lowercased, so the match is a case-insensitive
             // substring match.
-            var terms = parameters.SearchTerm.ToLower();
+            var term = parameters.SearchTerm.ToLower();
             query = query.Where(m =>
-                m.MemberNo.ToLower().Contains(terms) ||
-                m.FullName.ToLower().Contains(terms) ||
-                m.Email.ToLower().Contains(terms) ||
-                m.MobileNo.ToLower().Contains(terms));
+                m.MemberNo.ToLower().Contains(term) ||
+                m.FullName.ToLower().Contains(term) ||
+                m.Email.ToLower().Contains(term) ||
+                m.MobileNo.ToLower().Contains(term));
         }
 
         // Field-specific filters (from Filters dict)
